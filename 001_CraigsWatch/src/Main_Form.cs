@@ -1389,7 +1389,8 @@ namespace CraigsWatch
 
 					if (MessageBox.Show("Really delete the highlighted search?", "Confirm delete", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
 					{
-						queries_datagridview.Rows.Remove(queries_datagridview.CurrentRow);
+						// remove the bound row from the table itself: Mono takes grid row removals off the grid only
+						queries.Rows.Remove(((DataRowView)queries_datagridview.CurrentRow.DataBoundItem).Row);
 						save_queries(queries);
 					} else { // end confirmation test
 						for (int i=0; i<12; i++) {
