@@ -962,7 +962,10 @@ namespace CraigsWatch
 				craigswatch_key.SetValue("SER", string.Empty); 
 				craigswatch_key.SetValue("SP", string.Empty); 
 				craigswatch_key.SetValue("TLS", 0);
-				craigswatch_key.SetValue("PORT", Convert.ToInt32(smtp_port_textbox.Text.ToString())); // smtp port
+				if (!use_external_emailer_button.Checked)	// the external server's port is saved below, once it is checked
+				{
+					craigswatch_key.SetValue("PORT", Convert.ToInt32(smtp_port_textbox.Text.ToString())); // smtp port
+				} // end if
 	
 				if (use_external_emailer_button.Checked)
 				{
