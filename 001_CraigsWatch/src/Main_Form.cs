@@ -952,27 +952,8 @@ namespace CraigsWatch
 				{
 					smtp_port_textbox.Text = "25";
 				} // end if
-				// save new settings
-				RegistryKey craigswatch_key = Registry.LocalMachine.OpenSubKey("Software\\EvmeRel Software\\Craigswatch\\CF", true);
-				craigswatch_key.SetValue("FR", CW.CW.b64Encode(smtp_sender_textbox.Text.ToString()));
-				craigswatch_key.SetValue("SUB", CW.CW.b64Encode(smtp_subject_textbox.Text.ToString()));
-				craigswatch_key.SetValue("DR", CW.CW.b64Encode(smtp_default_recipient_textbox.Text.ToString()));
-				craigswatch_key.SetValue("EXT", 0);	// use internal default emailer
-				craigswatch_key.SetValue("SU", string.Empty); 
-				craigswatch_key.SetValue("SER", string.Empty); 
-				craigswatch_key.SetValue("SP", string.Empty); 
-				craigswatch_key.SetValue("TLS", 0);
-				if (!use_external_emailer_button.Checked)	// the external server's port is saved below, once it is checked
+				if (use_external_emailer_button.Checked)	// check the external server's entries before anything is saved
 				{
-					craigswatch_key.SetValue("PORT", Convert.ToInt32(smtp_port_textbox.Text.ToString())); // smtp port
-				} // end if
-	
-				if (use_external_emailer_button.Checked)
-				{
-					craigswatch_key.SetValue("EXT", 1);	// use external server
-					craigswatch_key.SetValue("SU", CW.CW.b64Encode(smtp_user_textbox.Text.ToString())); 
-					craigswatch_key.SetValue("SER", CW.CW.b64Encode(smtp_server_textbox.Text.ToString())); 
-
 					if (smtp_server_textbox.Text.ToString() == "")
 					{
 						MessageBox.Show("Email Server field must contain a valid host name", "Incomplete Entry", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -985,7 +966,6 @@ namespace CraigsWatch
 						MessageBox.Show("SMTP Port must be a number!", "Invalid SMTP Port", MessageBoxButtons.OK, MessageBoxIcon.Error);
 						return;
 					} // end if
-					craigswatch_key.SetValue("PORT", Convert.ToInt32(smtp_port_textbox.Text.ToString())); // smtp port
 
 					// password confirm
 					if (smtp_pw_textbox.Text != pw_confirm_textbox.Text)
@@ -993,6 +973,24 @@ namespace CraigsWatch
 						MessageBox.Show("Entered passwords don't match!", "Password Mismatch", MessageBoxButtons.OK, MessageBoxIcon.Error);
 						return;
 					} // end if
+				} // end if
+				// save new settings
+				RegistryKey craigswatch_key = Registry.LocalMachine.OpenSubKey("Software\\EvmeRel Software\\Craigswatch\\CF", true);
+				craigswatch_key.SetValue("FR", CW.CW.b64Encode(smtp_sender_textbox.Text.ToString()));
+				craigswatch_key.SetValue("SUB", CW.CW.b64Encode(smtp_subject_textbox.Text.ToString()));
+				craigswatch_key.SetValue("DR", CW.CW.b64Encode(smtp_default_recipient_textbox.Text.ToString()));
+				craigswatch_key.SetValue("EXT", 0);	// use internal default emailer
+				craigswatch_key.SetValue("SU", string.Empty); 
+				craigswatch_key.SetValue("SER", string.Empty); 
+				craigswatch_key.SetValue("SP", string.Empty); 
+				craigswatch_key.SetValue("TLS", 0);
+				craigswatch_key.SetValue("PORT", Convert.ToInt32(smtp_port_textbox.Text.ToString())); // smtp port
+	
+				if (use_external_emailer_button.Checked)
+				{
+					craigswatch_key.SetValue("EXT", 1);	// use external server
+					craigswatch_key.SetValue("SU", CW.CW.b64Encode(smtp_user_textbox.Text.ToString())); 
+					craigswatch_key.SetValue("SER", CW.CW.b64Encode(smtp_server_textbox.Text.ToString())); 
 					craigswatch_key.SetValue("SP", CW.CW.b64Encode(CW.CW.b64Encode(smtp_pw_textbox.Text.ToString()))); // encode twice
 
 					if (STARTTLScheckbox.Checked)	// use ssl or not
@@ -1004,6 +1002,7 @@ namespace CraigsWatch
 						craigswatch_key.SetValue("TLS", 0); 
 					} // end if
 				} // end if
+				craigswatch_key.Close();
 				MessageBox.Show("Saved messaging settings", "Saved Settings", MessageBoxButtons.OK, MessageBoxIcon.Information);
 			} // end if
 		}
@@ -1036,12 +1035,15 @@ namespace CraigsWatch
 
 		public static int load_period() {
 			RegistryKey craigswatch_key = Registry.LocalMachine.OpenSubKey("Software\\EvmeRel Software\\Craigswatch\\CF");
-			return Convert.ToInt32(craigswatch_key.GetValue("PER").ToString());
+			int period_index = Convert.ToInt32(craigswatch_key.GetValue("PER").ToString());
+			craigswatch_key.Close();
+			return period_index;
 		} // end function
 
 		public static void save_period(int period_index) {
 			RegistryKey craigswatch_key = Registry.LocalMachine.OpenSubKey("Software\\EvmeRel Software\\Craigswatch\\CF", true);
 			craigswatch_key.SetValue("PER", period_index);
+			craigswatch_key.Close();
 		} // end function
 
 		public static bool task_exists(string task) {
@@ -1119,8 +1121,8 @@ namespace CraigsWatch
 				} // end if
 				city = row[1].ToString();
 				category = row[2].ToString();
-				keywords = row[3].ToString();
-				excluded_keywords = row[4].ToString();
+				keywords = row[3].ToString().Replace(",", " ");	// a comma would split the field when the query is read back
+				excluded_keywords = row[4].ToString().Replace(",", " ");
 				min_price = row[5].ToString();
 				max_price = row[6].ToString();
 				if (row[7].ToString() == "True") {
@@ -1148,6 +1150,7 @@ namespace CraigsWatch
 			} // end loop
 			RegistryKey craigswatch_key = Registry.LocalMachine.OpenSubKey("Software\\EvmeRel Software\\Craigswatch\\CF", true);
 			craigswatch_key.SetValue("Q", CW.CW.b64Encode(results_string.ToString()));
+			craigswatch_key.Close();
 		} // end function
 
 		private void save_search(object sender, System.EventArgs e)
@@ -1394,6 +1397,11 @@ namespace CraigsWatch
 					{
 						// remove the bound row from the table itself: Mono takes grid row removals off the grid only
 						queries.Rows.Remove(((DataRowView)queries_datagridview.CurrentRow.DataBoundItem).Row);
+						foreach (DataGridViewRow shown in queries_datagridview.Rows)	// the city and category combos are not bound: carry their values into the table
+						{
+							((DataRowView)shown.DataBoundItem).Row["query_city"] = shown.Cells[3].Value;
+							((DataRowView)shown.DataBoundItem).Row["query_category"] = shown.Cells[4].Value;
+						} // end loop
 						save_queries(queries);
 					} else { // end confirmation test
 						for (int i=0; i<12; i++) {
@@ -1450,8 +1458,8 @@ namespace CraigsWatch
 					} 
 					string category = queryrow.Cells[4].Value.ToString();
 
-					string keywords = queryrow.Cells[5].Value.ToString();
-					string excluded_keywords = queryrow.Cells[6].Value.ToString();
+					string keywords = queryrow.Cells[5].Value.ToString().Replace(",", " ");
+					string excluded_keywords = queryrow.Cells[6].Value.ToString().Replace(",", " ");
 					Match is_num = Regex.Match(queryrow.Cells[7].Value.ToString(), @"^[0-9]*$"); 
 					if (queryrow.Cells[7].Value.ToString() != "" && !is_num.Success) 
 					{ 
@@ -1659,6 +1667,7 @@ namespace CraigsWatch
 			{
 				RegistryKey craigswatch_key = Registry.LocalMachine.OpenSubKey("Software\\EvmeRel Software\\Craigswatch\\CF", true);
 				craigswatch_key.SetValue("DB", "");	// zero out cache of results 
+				craigswatch_key.Close();
 			} 
 		} // end function
 

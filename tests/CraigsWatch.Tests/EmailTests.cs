@@ -69,6 +69,7 @@ namespace CraigsWatch.Tests
 				Assert.Equal("SMTP Port must be a number!", Save(form));
 				External(form, "smtp.example.test", "25", "secret", "secrets");
 				Assert.Equal("Entered passwords don't match!", Save(form));
+				Assert.Equal(new object[] { 0, "" }, new[] { Program.Value("EXT"), Program.Value("SER") });
 			}
 		}
 

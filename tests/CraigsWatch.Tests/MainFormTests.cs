@@ -45,9 +45,9 @@ namespace CraigsWatch.Tests
 			Program.Reset(Bikes, Tables);
 			using (Main_Form form = Program.Open())
 			{
-				Grid(form).Rows[0].Cells[6].Value = "";
+				Grid(form).Rows[0].Cells[6].Value = "kids,teens";
 				Assert.Equal(new[] { "Saved the Searches Table" }, Program.Boxes(() => Program.Call(form, "save_search")));
-				Assert.Equal("yes,SF bay area,bicycles,bike,,10,500,no,yes,\n" + Tables + "\n", CW.CW.b64Decode((string)Program.Value("Q")));
+				Assert.Equal("yes,SF bay area,bicycles,bike,kids teens,10,500,no,yes,\n" + Tables + "\n", CW.CW.b64Decode((string)Program.Value("Q")));
 			}
 		}
 
@@ -80,9 +80,10 @@ namespace CraigsWatch.Tests
 				DataGridViewCellEventArgs delete = new DataGridViewCellEventArgs(0, 0);
 				Assert.Equal(new[] { "Really delete the highlighted search?" }, Program.Boxes(() => Program.Call(form, "queries_datagridview_CellContentClick", Grid(form), delete), DialogResult.No));
 				Assert.Equal(2, Grid(form).Rows.Count);
+				Grid(form).Rows[1].Cells[3].Value = "SF bay area";
 				Program.Boxes(() => Program.Call(form, "queries_datagridview_CellContentClick", Grid(form), delete), DialogResult.Yes);
 				Assert.Equal(1, Grid(form).Rows.Count);
-				Assert.Equal(Tables + "\n", CW.CW.b64Decode((string)Program.Value("Q")));
+				Assert.Equal("no,SF bay area,furniture,table,,,,yes,no,a@example.test\n", CW.CW.b64Decode((string)Program.Value("Q")));
 			}
 		}
 

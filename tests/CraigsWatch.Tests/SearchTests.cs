@@ -37,6 +37,7 @@ namespace CraigsWatch.Tests
 			using (Site site = new Site(url => Hits("123456789", "234567890")))
 			using (Main_Form form = Program.Open())
 			{
+				Program.Get<DataGridView>(form, "queries_datagridview").Rows[0].Cells[5].Value = "red,bike";
 				Test(form);
 				test_results results = (test_results)Application.OpenForms["test_results"];
 				DataGridView grid = results.test_results_dataGridView;
