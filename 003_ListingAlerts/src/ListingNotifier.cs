@@ -74,6 +74,13 @@ namespace ListingAlerts
 				serooted.Add(z);
 			}
 			
+			// Entries loaded from the registry are carried into nodups, because save_db
+			// overwrites the whole value with nodups alone.
+			foreach(string s in db.Keys)
+			{
+				nodups[s] = (int)db[s];
+			}
+
 			foreach(string sf in serooted)
 			{
 	
@@ -115,8 +122,8 @@ namespace ListingAlerts
 							string id = Regex.Split(s, "\"")[0];
 
 							// Keys join recipient and id with "::://:::"; an entry already in the
-							// registry is skipped for that recipient.
-							if (db.ContainsKey(r + "::://:::" + id))
+							// registry, or found by an earlier search, is skipped for that recipient.
+							if (nodups.ContainsKey(r + "::://:::" + id))
 							{
 								continue;
 							}
@@ -148,13 +155,6 @@ namespace ListingAlerts
 							string id = Regex.Split(s, "\"")[0];
 							nodups[r + "::://:::" + id] = timestamp;
 						}
-					}
-
-					// Entries loaded from the registry are carried into nodups, because save_db
-					// overwrites the whole value with nodups alone.
-					foreach(string s in db.Keys)
-					{
-						nodups[s] = (int)db[s];
 					}
 				}				
 			}

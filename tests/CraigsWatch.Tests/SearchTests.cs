@@ -73,8 +73,9 @@ namespace CraigsWatch.Tests
 			Program.Set("SER", CW.CW.b64Encode("127.0.0.1"));
 			Program.Set("PORT", port);
 			Program.Set("DR", CW.CW.b64Encode("me@example.test"));
+			bool nothing = false;
 			using (Smtp smtp = new Smtp(port))
-			using (Site site = new Site(url => url.Contains("seattle") ? Hits("345678901") : Hits("123456789", "234567890")))
+			using (Site site = new Site(url => nothing ? Hits() : url.Contains("seattle") ? Hits("345678901") : Hits("123456789", "234567890")))
 			{
 				Program.Call(Notifier, "Main", new object[] { new string[0] });
 				Assert.Equal(2, site.Urls.Count);
@@ -88,6 +89,10 @@ namespace CraigsWatch.Tests
 
 				Program.Call(Notifier, "Main", new object[] { new string[0] });
 				Assert.Equal(2, smtp.Messages.Count);
+
+				nothing = true;
+				Program.Call(Notifier, "Main", new object[] { new string[0] });
+				Assert.Equal(3, ((Hashtable)Program.Call(Notifier, "load_db")).Count);
 			}
 		}
 
