@@ -235,6 +235,7 @@ namespace CW
             
             RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"Software\EvmeRel Software\Craigswatch\CF");
             string path_input = b64Decode(rk.GetValue("Q").ToString());
+            rk.Close();
 
             //split string into array
             string[] lines = path_input.Split('\n');
@@ -330,16 +331,17 @@ namespace CW
             category = category.Replace("\"", "");
 
             DataRow cat_row = categories.Rows.Find(category);
+            if(cat_row == null){ return query_results; }
             string cat_code = cat_row["category_code"].ToString();
             
-            string keywords = parts[3].ToString().Replace(" ", "+");
+            string keywords = Uri.EscapeDataString(parts[3].ToString()).Replace("%20", "+");
            
             string excluded_keywords;
             if(parts[4].ToString() == ""){
                 excluded_keywords = "";
             }
             else{
-                excluded_keywords = "+-" + parts[4].ToString().Replace(" ", "+-");
+                excluded_keywords = "+-" + Uri.EscapeDataString(parts[4].ToString()).Replace("%20", "+-");
             }
            
             string minAsk = parts[5].ToString();
@@ -405,6 +407,7 @@ namespace CW
                     continue;
                 }
             }
+            download.Dispose();
 
             if(!success)
             {
@@ -522,7 +525,7 @@ namespace CW
         {
             Hashtable settings = new Hashtable();
             
-            RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"Software\EvmeRel Software\Craigswatch\CF", true);
+            RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"Software\EvmeRel Software\Craigswatch\CF");
             
             settings.Add("smtp_default_recipient", b64Decode(rk.GetValue("DR").ToString()));
             settings.Add("smtp_external_server", rk.GetValue("EXT").ToString());
@@ -533,6 +536,7 @@ namespace CW
             settings.Add("smtp_subject", b64Decode(rk.GetValue("SUB").ToString()));
             settings.Add("smtp_ssl", rk.GetValue("TLS").ToString());
             settings.Add("smtp_port", rk.GetValue("PORT").ToString());
+            rk.Close();
             
             return settings;
         }

@@ -117,6 +117,7 @@ namespace CraigsWatch.Tests
 			Assert.Equal(new object[] { "http://sfbay.craigslist.org/bia/123456789.html\">Red bike 123456789</a> - $150</p>" }, hits.ToArray());
 			Assert.Empty(Run("yes,SF bay area,bicycles,bike,,,,no,no,", "<p>Nothing found for that search term.</p>" + Hits("123456789")));
 			Assert.Empty(Run("yes,nowhere,bicycles,bike,,,,no,no,", Hits("123456789")));
+			Assert.Empty(Run("yes,SF bay area,unicycles,bike,,,,no,no,", Hits("123456789")));
 		}
 
 		[Fact]
