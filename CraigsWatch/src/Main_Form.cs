@@ -70,7 +70,7 @@ namespace CraigsWatch
 		private System.Windows.Forms.Label smtp_port_textbox_label;
 		private System.Windows.Forms.TextBox smtp_port_textbox;
 		private System.Windows.Forms.Button donatebutton1;
-		private System.Windows.Forms.Button button1;
+		private System.Windows.Forms.Button donatebutton2;
 		/// <summary>
 		/// Required designer variable.
 		/// </summary>
@@ -118,7 +118,7 @@ namespace CraigsWatch
             this.queries_datagridview = new System.Windows.Forms.DataGridView();
             this.save_search_button = new System.Windows.Forms.Button();
             this.SettingsTab = new System.Windows.Forms.TabPage();
-            this.button1 = new System.Windows.Forms.Button();
+            this.donatebutton2 = new System.Windows.Forms.Button();
             this.AlertsGroupBox = new System.Windows.Forms.GroupBox();
             this.smtp_port_textbox_label = new System.Windows.Forms.Label();
             this.smtp_port_textbox = new System.Windows.Forms.TextBox();
@@ -246,7 +246,7 @@ namespace CraigsWatch
             // 
             // SettingsTab
             // 
-            this.SettingsTab.Controls.Add(this.button1);
+            this.SettingsTab.Controls.Add(this.donatebutton2);
             this.SettingsTab.Controls.Add(this.AlertsGroupBox);
             this.SettingsTab.Controls.Add(this.SchedulerGroupBox);
             this.SettingsTab.Location = new System.Drawing.Point(4, 22);
@@ -255,19 +255,19 @@ namespace CraigsWatch
             this.SettingsTab.TabIndex = 1;
             this.SettingsTab.Text = "Settings";
             // 
-            // button1
+            // donatebutton2
             // 
-            this.button1.Anchor = System.Windows.Forms.AnchorStyles.Bottom;
-            this.button1.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.button1.ForeColor = System.Drawing.Color.Red;
-            this.button1.Location = new System.Drawing.Point(81, 254);
-            this.button1.Margin = new System.Windows.Forms.Padding(3, 3, 3, 7);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(226, 31);
-            this.button1.TabIndex = 7;
-            this.button1.Text = "Donate to CraigsWatch";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.donatebutton2.Anchor = System.Windows.Forms.AnchorStyles.Bottom;
+            this.donatebutton2.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.donatebutton2.ForeColor = System.Drawing.Color.Red;
+            this.donatebutton2.Location = new System.Drawing.Point(81, 254);
+            this.donatebutton2.Margin = new System.Windows.Forms.Padding(3, 3, 3, 7);
+            this.donatebutton2.Name = "donatebutton2";
+            this.donatebutton2.Size = new System.Drawing.Size(226, 31);
+            this.donatebutton2.TabIndex = 7;
+            this.donatebutton2.Text = "Donate to CraigsWatch";
+            this.donatebutton2.UseVisualStyleBackColor = true;
+            this.donatebutton2.Click += new System.EventHandler(this.donatebutton2_Click);
             // 
             // AlertsGroupBox
             // 
@@ -594,7 +594,7 @@ namespace CraigsWatch
             // 
             this.onlinehelp_menuitem.Index = 0;
             this.onlinehelp_menuitem.Text = "Online Help";
-            this.onlinehelp_menuitem.Click += new System.EventHandler(this.contents_menuitem_Click);
+            this.onlinehelp_menuitem.Click += new System.EventHandler(this.onlinehelp_menuitem_Click);
             // 
             // contactus_menuitem
             // 
@@ -631,7 +631,7 @@ namespace CraigsWatch
             this.Menu = this.mainMenu1;
             this.Name = "Main_Form";
             this.Text = "craigswatch";
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.Main_Form_Load);
             this.tabControl1.ResumeLayout(false);
             this.SearchesTab.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.queries_datagridview)).EndInit();
@@ -656,7 +656,7 @@ namespace CraigsWatch
 			Application.Run(new Main_Form());
 		}
 
-		public void Form1_Load(object sender, System.EventArgs e)
+		public void Main_Form_Load(object sender, System.EventArgs e)
 		{
 			// make sure we have reg keys to read/save
 			set_registry();
@@ -1579,7 +1579,7 @@ namespace CraigsWatch
 			System.Diagnostics.Process.Start(sInfo);
 		}
 
-		private void contents_menuitem_Click(object sender, System.EventArgs e)
+		private void onlinehelp_menuitem_Click(object sender, System.EventArgs e)
 		{
 			System.Diagnostics.ProcessStartInfo sInfo = new System.Diagnostics.ProcessStartInfo("http://www.vendor.example/help.html");
 			System.Diagnostics.Process.Start(sInfo);
@@ -1676,7 +1676,7 @@ namespace CraigsWatch
 			donate();
 		}
 
-		private void button1_Click(object sender, System.EventArgs e)
+		private void donatebutton2_Click(object sender, System.EventArgs e)
 		{
 			donate();
 		}

@@ -53,7 +53,7 @@ namespace CraigsWatch
 			close_test_results_button.Size = new System.Drawing.Size(75, 23);
 			close_test_results_button.TabIndex = 0;
 			close_test_results_button.Text = "Close";
-			close_test_results_button.Click += new EventHandler(close_test_restults);
+			close_test_results_button.Click += new EventHandler(close_test_results);
 			hits_linklabel.AutoSize = true;
 			hits_linklabel.Location = new System.Drawing.Point(16, 16);
 			hits_linklabel.Name = "hits_linklabel";
@@ -101,7 +101,7 @@ namespace CraigsWatch
 			PerformLayout();
 		}
 
-		private void close_test_restults(object sender, EventArgs e)
+		private void close_test_results(object sender, EventArgs e)
 		{
 			ActiveForm.Close();
 		}

@@ -28,15 +28,15 @@ namespace ListingAlerts
 
 			Hashtable settings = CW.CW.load_settings();
 			DataTable cities = CW.CW.load_cities(base_path, cities_file);
-			DataTable category = CW.CW.load_categories(base_path, cats_file);
+			DataTable categories = CW.CW.load_categories(base_path, cats_file);
 
 			Hashtable db = load_db();
 
 			DataTable queries = CW.CW.load_queries();
-			ArrayList recipient = new ArrayList();
+			ArrayList recipients = new ArrayList();
 			Hashtable results = new Hashtable();
 			Hashtable nodups = new Hashtable();
-			ArrayList serooted = new ArrayList();
+			ArrayList query_strings = new ArrayList();
 
 			foreach (DataRow dr in queries.Rows)
 			{
@@ -71,7 +71,7 @@ namespace ListingAlerts
 				
 				string z = b.ToString();
 				z = Regex.Replace(z, @",$","");
-				serooted.Add(z);
+				query_strings.Add(z);
 			}
 			
 			// Entries loaded from the registry are carried into nodups, because save_db
@@ -81,7 +81,7 @@ namespace ListingAlerts
 				nodups[s] = (int)db[s];
 			}
 
-			foreach(string sf in serooted)
+			foreach(string sf in query_strings)
 			{
 	
 				// Field 0 is the enabled flag and fields 9 onward are recipients. A comma inside
@@ -90,7 +90,7 @@ namespace ListingAlerts
 
 				if (f[0] == "yes")
 				{
-					recipient.Clear();
+					recipients.Clear();
 
 					// An empty field 9 means no recipients were listed, so the default SMTP
 					// recipient is used.
@@ -98,24 +98,24 @@ namespace ListingAlerts
 					{
 						for(int x = 9; x < f.Length; x++)
 						{
-							recipient.Add(f[x].ToString());
+							recipients.Add(f[x].ToString());
 						}
 					}
 					else
 					{
-						recipient.Add(settings["smtp_default_recipient"].ToString());
+						recipients.Add(settings["smtp_default_recipient"].ToString());
 					}
 
-					ArrayList tmp = CW.CW.run_query(sf, cities, category);
+					ArrayList query_results = CW.CW.run_query(sf, cities, categories);
 
-					if (tmp.Count == 0)
+					if (query_results.Count == 0)
 					{
 						continue;
 					}
 
-					foreach (string s in tmp)
+					foreach (string s in query_results)
 					{
-						foreach (string r in recipient)
+						foreach (string r in recipients)
 						{
 							// The listing id is the text before the first double quote, which is
 							// why the digest later prefixes each entry with "<a href=\"".
@@ -223,10 +223,10 @@ namespace ListingAlerts
 			{
 				string entry = CW.CW.b64Decode(ss);
 				
-				Match m1 = Regex.Match(entry, "^#");
-				Match m5 = Regex.Match(entry.Trim(), "^$");
+				Match match_comment = Regex.Match(entry, "^#");
+				Match match_whitespace = Regex.Match(entry.Trim(), "^$");
 
-				if (m1.Success || m5.Success)
+				if (match_comment.Success || match_whitespace.Success)
 				{
 						continue;
 				}

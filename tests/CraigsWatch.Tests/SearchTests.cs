@@ -48,7 +48,7 @@ namespace CraigsWatch.Tests
 				Assert.Equal("http://sfbay.craigslist.org/bia/123456789.html", grid.Rows[0].Cells["url"].Value);
 				Assert.Equal("Red bike 123456789 - $150", grid.Rows[0].Cells["description"].Value);
 				for (int i = 0; i < 100 && Form.ActiveForm != results; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
-				Program.Call(results, "close_test_restults");
+				Program.Call(results, "close_test_results");
 				Assert.True(results.IsDisposed);
 			}
 		}
