@@ -319,7 +319,7 @@ namespace CW
         {
             //split up query string into parts
             string[] parts = query.Split(',');
-            string city = parts.GetValue(1).ToString().Replace("\"", "");
+            string city = parts[1].Replace("\"", "");
             DataRow city_row = cities.Rows.Find(city);
             ArrayList query_results = new ArrayList();
             if(city_row == null){ return query_results; }

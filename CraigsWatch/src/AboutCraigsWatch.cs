@@ -30,11 +30,11 @@ namespace CraigsWatch
 			close_about_button.TabIndex = 1;
 			close_about_button.Text = "Close";
 			close_about_button.Click += new EventHandler(close_about);
-			base.ClientSize = new System.Drawing.Size(244, 90);
+			ClientSize = new System.Drawing.Size(244, 90);
 			Controls.Add(close_about_button);
 			Controls.Add(name_label);
-			base.Name = "AboutCraigsWatch";
-			base.Text = "About CraigsWatch";
+			Name = "AboutCraigsWatch";
+			Text = "About CraigsWatch";
 			ResumeLayout(false);
 			PerformLayout();
 		}

@@ -28,8 +28,7 @@ namespace CraigsWatch
 		{
 			if (disposing)
 			{
-				var flag = components != null;
-				if (flag)
+				if (components != null)
 				{
 					components.Dispose();
 				}
@@ -88,14 +87,14 @@ namespace CraigsWatch
 			donatebutton1.UseVisualStyleBackColor = true;
 			donatebutton1.Click += new EventHandler(donatebutton1_Click);
 			AutoScaleBaseSize = new System.Drawing.Size(5, 13);
-			base.ClientSize = new System.Drawing.Size(680, 427);
+			ClientSize = new System.Drawing.Size(680, 427);
 			Controls.Add(donatebutton1);
 			Controls.Add(test_results_dataGridView);
 			Controls.Add(hits_linklabel);
 			Controls.Add(close_test_results_button);
-			base.Icon = (System.Drawing.Icon)componentResourceManager.GetObject("$this.Icon");
-			base.Name = "test_results";
-			base.Text = "Search Test Results";
+			Icon = (System.Drawing.Icon)componentResourceManager.GetObject("$this.Icon");
+			Name = "test_results";
+			Text = "Search Test Results";
 			((ISupportInitialize)test_results_dataGridView).EndInit();
 			ResumeLayout(false);
 			PerformLayout();
@@ -109,8 +108,7 @@ namespace CraigsWatch
 		private void test_results_dataGridView_CellContentClick(object sender, DataGridViewCellEventArgs e)
 		{
 			// Clicks on the column header row report a negative row index and carry no listing.
-			var flag = e.RowIndex < 0;
-			if (!flag)
+			if (e.RowIndex >= 0)
 			{
 				// The grid must have a column named url with a value in every row.
 				var text = test_results_dataGridView.Rows[e.RowIndex].Cells["url"].Value.ToString();

@@ -78,7 +78,7 @@ namespace ListingAlerts
 			// overwrites the whole value with nodups alone.
 			foreach(string s in db.Keys)
 			{
-				nodups[s] = (int)db[s];
+				nodups[s] = db[s];
 			}
 
 			foreach(string sf in query_strings)
@@ -98,7 +98,7 @@ namespace ListingAlerts
 					{
 						for(int x = 9; x < f.Length; x++)
 						{
-							recipients.Add(f[x].ToString());
+							recipients.Add(f[x]);
 						}
 					}
 					else
@@ -161,8 +161,7 @@ namespace ListingAlerts
 
 			foreach(string s in results.Keys)
 			{
-				ArrayList entities = new ArrayList();
-				entities = (ArrayList)results[s];
+				ArrayList entities = (ArrayList)results[s];
 
 				settings["smtp_recipient"] = s;
 
@@ -245,9 +244,9 @@ namespace ListingAlerts
 				}
 
 				string user = e[0];
-				string aid = Regex.Split(entry, "::://:::")[1];
+				string aid = e[1];
 
-				db_of_results[user + "::://:::" + aid] = Convert.ToInt32(e[2].Trim(), 10);
+				db_of_results[user + "::://:::" + aid] = thisday;
 			}
 
 			return db_of_results;
@@ -268,8 +267,6 @@ namespace ListingAlerts
 
 			RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"Software\EvmeRel Software\Craigswatch\CF", true);
 			rk.SetValue("DB", CW.CW.b64Encode(s.ToString()));
-
-			return;
 		}
 	}
 }
