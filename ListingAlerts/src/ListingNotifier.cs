@@ -258,8 +258,9 @@ namespace ListingAlerts
 
 			foreach (string k in hits.Keys)
 			{
-				string user = Regex.Split(k, "::://:::")[0];
-				string aid = Regex.Split(k, "::://:::")[1];
+				string[] e = Regex.Split(k, "::://:::");
+				string user = e[0];
+				string aid = e[1];
 
 				string x = CW.CW.b64Encode(user + "::://:::" + aid + "::://:::" + hits[k].ToString());
 				s.Append(x+"\n");
